@@ -358,8 +358,8 @@ public class enemyController : Photon.MonoBehaviour
 				// after a new 20 to 40 s wait.
 				if (GameManager.mee.enemyPlayerList [playerIndex] [i] == null) {
 					isReadyToSplit = false;
-					float readyToSplitTime = UnityEngine.Random.Range (20, 40);
-					Invoke ("setReadyToSplit", readyToSplitTime);
+					float retryReadyToSplitTime = UnityEngine.Random.Range (20, 40);
+					Invoke ("setReadyToSplit", retryReadyToSplitTime);
 					return;
 				}
 				int newMassValue = GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass / splitCountValue;
