@@ -421,9 +421,9 @@ public class enemyController : Photon.MonoBehaviour
 			
 		} else if (isFromCollider) {
 			int distance = UnityEngine.Random.Range (10, 20);
-			if (GameManager.mee.enemyPlayerList [playerIndex] [index].transform.localScale.x <= 1.2f) {
+			if (GameManager.mee.enemyPlayerList [playerIndex] [existPlayerIndex].transform.localScale.x <= 1.2f) {
 				distance = 15;
-			} else if (GameManager.mee.enemyPlayerList [playerIndex] [index].transform.localScale.x > 1.2f && GameManager.mee.enemyPlayerList [playerIndex] [index].transform.localScale.x < 1.5f) {
+			} else if (GameManager.mee.enemyPlayerList [playerIndex] [existPlayerIndex].transform.localScale.x > 1.2f && GameManager.mee.enemyPlayerList [playerIndex] [existPlayerIndex].transform.localScale.x < 1.5f) {
 				distance = 10;
 			} else {
 				distance = 7;

@@ -195,6 +195,17 @@ public class JobTests
 	}
 
 	[Fact]
+	public void HazardSplitCutsALoneTopIntoThreePieces ()
+	{
+		enemyController ai = Spawn ();
+		ai.mass = 80;
+		ai.splitPlayer (ai.gameObject);
+		List<GameObject> group = GameManager.mee.enemyPlayerList [ai.playerIndex];
+		Assert.Equal (3, group.Count);
+		Assert.All (group, piece => Assert.Equal (26, piece.GetComponent<enemyController> ().mass));
+	}
+
+	[Fact]
 	public void OnlineClientLeavesMassToTheMaster ()
 	{
 		enemyController ai = Spawn (false, false);
