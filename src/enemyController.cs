@@ -905,6 +905,16 @@ public class enemyController : Photon.MonoBehaviour
 		}
 	}
 
+	[PunRPC]
+	void BoosterPickup (int viewID, int speed)
+	{
+		speedOfFidget = speed;
+		transform.GetChild (0).gameObject.GetComponent<loopRotate> ().speed = speedOfFidget;
+		CancelInvoke ("resetFidgetSpeed");
+		setFidgetToNormalSpeed = false;
+		Invoke ("resetFidgetSpeed", 10);
+	}
+
 	void collectCoin (GameObject obj)
 	{
 		if (GameManager.isOfflineMode || GameManager.isForceOfflineMode) {

@@ -131,6 +131,19 @@ public class JobTests
 	}
 
 	[Fact]
+	public void OnlineBoosterReachesTheSpinnerThroughTheRPC ()
+	{
+		enemyController ai = Spawn (false, true);
+		ai.transform.position = away;
+		loopRotate spinner = ai.transform.GetChild (0).GetComponent<loopRotate> ();
+		ItemAt<SpeedBooster> ("SpeedBooster2", away);
+		Engine.Run (0.02f);
+		Assert.Equal (GameManager.mee.fidgetInitialSpeed + 400, spinner.speed);
+		Engine.Run (11f);
+		Assert.Equal (GameManager.mee.fidgetInitialSpeed, spinner.speed);
+	}
+
+	[Fact]
 	public void CoinIsShownAgainElsewhere ()
 	{
 		enemyController ai = Spawn ();
