@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		internal static List<GameObject> objects = new List<GameObject> ();
 		internal static List<Invocation> invokes = new List<Invocation> ();
-		internal static List<Object> destroyQueue = new List<Object> ();
+		internal static List<GameObject> destroyQueue = new List<GameObject> ();
 		static HashSet<(int, int)> contacts = new HashSet<(int, int)> ();
 		static Dictionary<(System.Type, string), MethodInfo> methods = new Dictionary<(System.Type, string), MethodInfo> ();
 		static int steps;
@@ -224,13 +224,9 @@ namespace UnityEngine
 		static void DestroyQueued ()
 		{
 			while (destroyQueue.Count > 0) {
-				Object obj = destroyQueue [0];
+				GameObject obj = destroyQueue [0];
 				destroyQueue.RemoveAt (0);
-				if (obj is GameObject gameObject) {
-					DestroyObject (gameObject);
-				} else if (obj is Component component) {
-					component.isDestroyed = true;
-				}
+				DestroyObject (obj);
 			}
 		}
 

@@ -63,7 +63,7 @@ namespace UnityEngine
 		}
 
 		// The object goes at the end of the current step.
-		public static void Destroy (Object obj)
+		public static void Destroy (GameObject obj)
 		{
 			Engine.destroyQueue.Add (obj);
 		}
