@@ -180,10 +180,14 @@ public class enemyController : Photon.MonoBehaviour
 			gameObject.transform.position = new Vector3 (gameObject.transform.position.x, gameObject.transform.position.y, targetObj.transform.position.z - 0.5f);
 		}
 		isMoveNReset = true;
-		// A main piece respawns after the 0.5 s fade. A split piece leaves its group list and is
-		// destroyed instead.
+		// Both leave their group list. A main piece respawns after the 0.5 s fade, and a split
+		// piece is destroyed instead.
 		if (!isDummyPlayer) {
 			CancelInvoke ();
+			// An online client may hold it in no group yet.
+			foreach (List<GameObject> group in GameManager.mee.enemyPlayerList) {
+				group.Remove (gameObject);
+			}
 
 			Invoke ("resetEnemy", 0.5f);
 			
@@ -286,6 +290,7 @@ public class enemyController : Photon.MonoBehaviour
 		GetComponent<CircleCollider2D> ().enabled = true;
 		isMoveNReset = false;
 		isReadyToMove = false;
+		isSplitted = false;
 		maxSpeed = 6f;
 		minSpeed = 1f;
 		minScale = 0.15f;
@@ -521,8 +526,7 @@ public class enemyController : Photon.MonoBehaviour
 
 	/// <summary>
 	/// Splits one given piece into mass/25 parts, with at most 4 once mass is above 100. Example:
-	/// mass 80 gives 3 parts of 26. A mass under 25 gives zero parts and a division by zero in the
-	/// next step.
+	/// mass 80 gives 3 parts of 26. A mass under 25 gives zero parts, so the piece stays whole.
 	/// </summary>
 	public void splitPlayer (GameObject obj)
 	{
@@ -536,12 +540,14 @@ public class enemyController : Photon.MonoBehaviour
 				} else {
 					splitCountValue = 4;
 				}
+				if (splitCountValue == 0) {
+					break;
+				}
 
 				int newMassValue = GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass / splitCountValue;
 				bool notLastCount = false;
-				// This flag is true whenever the share is nonzero, so the last part nearly always
-				// gets one extra unit.
-				if (newMassValue != 0) {
+				// The last part gets the extra unit only when the mass does not divide evenly.
+				if (GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass % splitCountValue != 0) {
 					notLastCount = true;
 				} else {
 					notLastCount = false;

@@ -179,6 +179,7 @@ public class JobTests
 		Assert.False (victim.isMoveNReset);
 		Assert.InRange (victim.mass, 5, 14);
 		AssertInArena (victim.gameObject);
+		Assert.Single (GameManager.mee.enemyPlayerList, list => list.Contains (victim.gameObject));
 	}
 
 	[Fact]
@@ -216,6 +217,10 @@ public class JobTests
 		List<GameObject> group = GameManager.mee.enemyPlayerList [ai.playerIndex];
 		Assert.Equal (3, group.Count);
 		Assert.All (group, piece => Assert.Equal (26, piece.GetComponent<enemyController> ().mass));
+		ai.mass = 20;
+		ai.splitPlayer (ai.gameObject);
+		Assert.Equal (3, group.Count);
+		Assert.Equal (20, ai.mass);
 	}
 
 	[Fact]
