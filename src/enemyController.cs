@@ -171,7 +171,7 @@ public class enemyController : Photon.MonoBehaviour
 	{
 		GetComponent<CircleCollider2D> ().enabled = false;
 		isReadyToMove = false;
-		iTween.FadeTo (playerQuad.gameObject, iTween.Hash ("alpha", 0, "time", 0.4f));
+		iTween.FadeTo (playerQuad, iTween.Hash ("alpha", 0, "time", 0.4f));
 		// Frees this sprite index in the manager's list of indexes in use.
 		GameManager.mee.AIPlayerIndexs.Remove (fidgetIndex);
 		targetObj = obj;
@@ -208,7 +208,6 @@ public class enemyController : Photon.MonoBehaviour
 	/// </summary>
 	void generatePos ()
 	{
-		GameObject obj = null;
 		Vector3 pos = new Vector3 (Random.Range (GameManager.mee.Min.x, GameManager.mee.Max.x), Random.Range (GameManager.mee.Min.y, GameManager.mee.Max.y), 0f);
 		Collider2D[] blockTrigger = Physics2D.OverlapBoxAll (pos, new Vector3 (20, 15, 0), 0f, onlyPlayerMask);
 
@@ -295,7 +294,6 @@ public class enemyController : Photon.MonoBehaviour
 		minSpeed = 1f;
 		minScale = 0.15f;
 		maxScale = GameManager.mee.maxScaleValue;
-		minSpeed = 1f;
 		// The first spawn keeps the mass chosen in Start. Every respawn after that starts small,
 		// at 5 to 14.
 		if (!isFirstTimeScaleValue) {
@@ -303,7 +301,6 @@ public class enemyController : Photon.MonoBehaviour
 		}
 		isFirstTimeScaleValue = false;
 	
-		Vector3 finalPos = new Vector3 (Random.Range (GameManager.mee.Min.x, GameManager.mee.Max.x), Random.Range (GameManager.mee.Min.y, GameManager.mee.Max.y), 0f);
 		posCheckCount = 0;
 		generatePos ();
 		// Removes the split timer set in Start. It is scheduled again only from splitClick, so a
@@ -404,11 +401,9 @@ public class enemyController : Photon.MonoBehaviour
 	public void GetClosestObject (int index, int splitCountValue, int newMassValue, bool isFromCollider = false, GameObject existedGameObject = null, int existPlayerIndex = 0)
 	{
 
-		float nearestValue = enemyRegion;
 		nearEnemyObj = null;
 		// Random.Range with int bounds leaves out the upper bound, so randomValue2 is 0 to 3 and
 		// the diagonal cases 4 to 7 are never picked.
-		int randomValue = UnityEngine.Random.Range (0, 4);
 		int randomValue2 = UnityEngine.Random.Range (0, 4);
 		if (!isFromCollider) {
 			int distance = UnityEngine.Random.Range (25, 35);
@@ -489,8 +484,6 @@ public class enemyController : Photon.MonoBehaviour
 		GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().setPlayerMass ();
 		GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().setScaleValue ();
 		GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().setSpeedValue ();
-		Vector3 targetPos = pos;
-		splittedPlayer = null;
 		splittedPlayer = Instantiate (GameManager.mee.AIPlayerPrefab, GameManager.mee.enemyPlayerList [playerIndex] [index].transform.position, Quaternion.identity);
 		splittedPlayer.transform.SetParent (GameManager.mee.AIPlayers_Parent.transform);
 		// The quad and name label are moved out from under the new piece so they do not inherit
@@ -505,7 +498,7 @@ public class enemyController : Photon.MonoBehaviour
 
 		splittedPlayer.GetComponent<enemyController> ().playerIndex = GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().playerIndex;
 		GameManager.mee.enemyPlayerList [playerIndex].Add (splittedPlayer);
-		splittedPlayer.GetComponent<enemyController> ().splitTargetPos = targetPos;
+		splittedPlayer.GetComponent<enemyController> ().splitTargetPos = pos;
 		splittedPlayer.GetComponent<enemyController> ().readyToCollide = false;
 		splittedPlayer.GetComponent<enemyController> ().defalutScaleValue = GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().defalutScaleValue;
 		splittedPlayer.GetComponent<enemyController> ().speedOfFidget = GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().speedOfFidget;
@@ -581,9 +574,8 @@ public class enemyController : Photon.MonoBehaviour
 			GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().setScaleValue ();
 			GameManager.mee.enemyPlayerList [playerIndex] [index].GetComponent<enemyController> ().setSpeedValue ();
 		} else {
-			Vector3 targetPos = GameManager.mee.enemyPlayerList [playerIndex] [existPlayerIndex].GetComponent<enemyController> ().transform.position + pos * 2;
-			GameObject splittedPlayer = null;
-			splittedPlayer = Instantiate (GameManager.mee.AIPlayerPrefab, GameManager.mee.enemyPlayerList [playerIndex] [existPlayerIndex].transform.position, Quaternion.identity);
+			Vector3 targetPos = GameManager.mee.enemyPlayerList [playerIndex] [existPlayerIndex].transform.position + pos * 2;
+			GameObject splittedPlayer = Instantiate (GameManager.mee.AIPlayerPrefab, GameManager.mee.enemyPlayerList [playerIndex] [existPlayerIndex].transform.position, Quaternion.identity);
 			splittedPlayer.transform.SetParent (GameManager.mee.AIPlayers_Parent.transform);
 			splittedPlayer.GetComponent<enemyController> ().playerQuad.transform.SetParent (GameManager.mee.AIPlayers_Parent.transform);
 			splittedPlayer.GetComponent<enemyController> ().isDummyPlayer = true;
@@ -622,7 +614,7 @@ public class enemyController : Photon.MonoBehaviour
 		playerQuad.transform.position = gameObject.transform.position;
 		transform.localScale = Vector3.one * defalutScaleValue;
 		AICheckCollider.transform.position = gameObject.transform.position;
-		playerNameParent.transform.localScale = gameObject.transform.localScale * 1f;
+		playerNameParent.transform.localScale = gameObject.transform.localScale;
 		playerNameParent.transform.position = gameObject.transform.position;
 	}
 
@@ -632,7 +624,7 @@ public class enemyController : Photon.MonoBehaviour
 		if (isDestoryed) {
 			return;
 		}
-		playerQuad.transform.localScale = gameObject.transform.localScale * 1f;
+		playerQuad.transform.localScale = gameObject.transform.localScale;
 		// splitCase 2 is normal AI, 0 is flying out after a split, and 1 is returning to the group
 		// head. It is -1 until the first setReadyToCollide.
 		if (readyToCollide && splitCase == 2) {
@@ -656,7 +648,7 @@ public class enemyController : Photon.MonoBehaviour
 								moveEnemyPlayer ();
 							} else {
 									
-								gameObject.GetComponent<Transform> ().eulerAngles = GameManager.mee.enemyPlayerList [playerIndex] [0].transform.eulerAngles;
+								transform.eulerAngles = GameManager.mee.enemyPlayerList [playerIndex] [0].transform.eulerAngles;
 								Vector3 fromToValue = transform.up * speedValue;
 								gameObject.transform.position += fromToValue;
 							}
@@ -727,7 +719,7 @@ public class enemyController : Photon.MonoBehaviour
 			if (blockTrigger [i].gameObject != gameObject && mass > blockMass) {
 			
 				if (forceEscapedObj == null || blockTrigger [i].gameObject.GetInstanceID () != forceEscapedObj.GetInstanceID ()) {
-					float num = (base.gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
+					float num = (gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
 					if (num < nearestValue) {
 						nearEnemyObj = blockTrigger [i].transform.gameObject;
 						forceEscapedObj = null;
@@ -742,7 +734,7 @@ public class enemyController : Photon.MonoBehaviour
 			nearFoodObj = null;
 			for (var i = 0; i < blockTrigger2.Length; i++) {
 
-				float num = (base.gameObject.transform.position - blockTrigger2 [i].gameObject.transform.position).magnitude;
+				float num = (gameObject.transform.position - blockTrigger2 [i].gameObject.transform.position).magnitude;
 				if (num < nearestValue2) {
 					
 					if (forceEscapedObj == null || blockTrigger2 [i].gameObject.GetInstanceID () != forceEscapedObj.GetInstanceID ()) {
@@ -781,7 +773,7 @@ public class enemyController : Photon.MonoBehaviour
 			}
 			if (blockTrigger [i].gameObject != gameObject && mass > blockMass) {
 				if (forceEscapedObj == null || blockTrigger [i].gameObject.GetInstanceID () != forceEscapedObj.GetInstanceID ()) {
-					float num = (base.gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
+					float num = (gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
 					if (num < nearestValue) {
 						nearEnemyObj = blockTrigger [i].transform.gameObject;
 						forceEscapedObj = null;
@@ -838,7 +830,7 @@ public class enemyController : Photon.MonoBehaviour
 			angle = 360 + angle;
 		}
 		Vector3 rotationVal = new Vector3 (0, 0, angle + 90 + 180);
-		gameObject.GetComponent<Transform> ().eulerAngles = rotationVal;
+		transform.eulerAngles = rotationVal;
 		Vector3 fromToValue = transform.up * speedValue;
 		gameObject.transform.position += fromToValue;
 	}
