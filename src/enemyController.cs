@@ -355,7 +355,6 @@ public class enemyController : Photon.MonoBehaviour
 			// The check is on this piece's mass, not on the mass of the piece being split.
 			if (mass >= GameManager.mee.splitActiveCount) {
 				int splitCountValue = 2;
-				bool notLastCount = false;
 				// A piece already destroyed ends the whole split, and the split is tried again
 				// after a new 20 to 40 s wait.
 				if (GameManager.mee.enemyPlayerList [playerIndex] [i] == null) {
@@ -365,16 +364,11 @@ public class enemyController : Photon.MonoBehaviour
 					return;
 				}
 				int newMassValue = GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass / splitCountValue;
-
-				if (GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass % splitCountValue != 0) {
-					notLastCount = true;
-				} else {
-					notLastCount = false;
-				}
+				bool hasRemainder = GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass % splitCountValue != 0;
 					
-				if (notLastCount == false) {
+				if (!hasRemainder) {
 					GetClosestObject (i, splitCountValue, newMassValue);
-				} else if (notLastCount == true) {
+				} else {
 					if (i < splitCountValue - 1) {
 						GetClosestObject (i, splitCountValue, newMassValue);
 					} else {
@@ -402,9 +396,9 @@ public class enemyController : Photon.MonoBehaviour
 	{
 
 		nearEnemyObj = null;
-		// Random.Range with int bounds leaves out the upper bound, so randomValue2 is 0 to 3 and
-		// the diagonal cases 4 to 7 are never picked.
-		int randomValue2 = UnityEngine.Random.Range (0, 4);
+		// Random.Range with int bounds leaves out the upper bound, so randomDirection is 0 to 3
+		// and the diagonal cases 4 to 7 are never picked.
+		int randomDirection = UnityEngine.Random.Range (0, 4);
 		if (!isFromCollider) {
 			int distance = UnityEngine.Random.Range (25, 35);
 			if (GameManager.mee.enemyPlayerList [playerIndex] [index].transform.localScale.x <= 1.2f) {
@@ -428,7 +422,7 @@ public class enemyController : Photon.MonoBehaviour
 			} else {
 				distance = 7;
 			}
-			switch (randomValue2) {
+			switch (randomDirection) {
 
 			case 0:
 				{
@@ -538,17 +532,12 @@ public class enemyController : Photon.MonoBehaviour
 				}
 
 				int newMassValue = GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass / splitCountValue;
-				bool notLastCount = false;
 				// The last part gets the extra unit only when the mass does not divide evenly.
-				if (GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass % splitCountValue != 0) {
-					notLastCount = true;
-				} else {
-					notLastCount = false;
-				}
+				bool hasRemainder = GameManager.mee.enemyPlayerList [playerIndex] [i].GetComponent<enemyController> ().mass % splitCountValue != 0;
 				for (int j = 0; j < splitCountValue; j++) {
-					if (notLastCount == false) {
+					if (!hasRemainder) {
 						GetClosestObject (j, splitCountValue, newMassValue, true, GameManager.mee.enemyPlayerList [playerIndex] [i], i);
-					} else if (notLastCount == true) {
+					} else {
 						if (j < splitCountValue - 1) {
 							GetClosestObject (j, splitCountValue, newMassValue, true, GameManager.mee.enemyPlayerList [playerIndex] [i], i);
 						} else {
@@ -719,28 +708,28 @@ public class enemyController : Photon.MonoBehaviour
 			if (blockTrigger [i].gameObject != gameObject && mass > blockMass) {
 			
 				if (forceEscapedObj == null || blockTrigger [i].gameObject.GetInstanceID () != forceEscapedObj.GetInstanceID ()) {
-					float num = (gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
-					if (num < nearestValue) {
+					float distance = (gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
+					if (distance < nearestValue) {
 						nearEnemyObj = blockTrigger [i].transform.gameObject;
 						forceEscapedObj = null;
-						nearestValue = num;
+						nearestValue = distance;
 					}
 				}
 			}
 		}
 		if (nearEnemyObj == null) {
-			Collider2D[] blockTrigger2 = Physics2D.OverlapBoxAll (gameObject.transform.position, new Vector3 (enemyRegion * foodRegionMultiplier, enemyRegion * foodRegionMultiplier, enemyRegion * foodRegionMultiplier), 360, foodMask);
-			float nearestValue2 = enemyRegion * foodRegionMultiplier;
+			Collider2D[] foodTriggers = Physics2D.OverlapBoxAll (gameObject.transform.position, new Vector3 (enemyRegion * foodRegionMultiplier, enemyRegion * foodRegionMultiplier, enemyRegion * foodRegionMultiplier), 360, foodMask);
+			float nearestFoodValue = enemyRegion * foodRegionMultiplier;
 			nearFoodObj = null;
-			for (var i = 0; i < blockTrigger2.Length; i++) {
+			for (var i = 0; i < foodTriggers.Length; i++) {
 
-				float num = (gameObject.transform.position - blockTrigger2 [i].gameObject.transform.position).magnitude;
-				if (num < nearestValue2) {
+				float distance = (gameObject.transform.position - foodTriggers [i].gameObject.transform.position).magnitude;
+				if (distance < nearestFoodValue) {
 					
-					if (forceEscapedObj == null || blockTrigger2 [i].gameObject.GetInstanceID () != forceEscapedObj.GetInstanceID ()) {
+					if (forceEscapedObj == null || foodTriggers [i].gameObject.GetInstanceID () != forceEscapedObj.GetInstanceID ()) {
 						
-						nearFoodObj = blockTrigger2 [i].transform.gameObject;
-						nearestValue2 = num;
+						nearFoodObj = foodTriggers [i].transform.gameObject;
+						nearestFoodValue = distance;
 						forceEscapedObj = null;
 					}
 				}
@@ -773,11 +762,11 @@ public class enemyController : Photon.MonoBehaviour
 			}
 			if (blockTrigger [i].gameObject != gameObject && mass > blockMass) {
 				if (forceEscapedObj == null || blockTrigger [i].gameObject.GetInstanceID () != forceEscapedObj.GetInstanceID ()) {
-					float num = (gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
-					if (num < nearestValue) {
+					float distance = (gameObject.transform.position - blockTrigger [i].gameObject.transform.position).magnitude;
+					if (distance < nearestValue) {
 						nearEnemyObj = blockTrigger [i].transform.gameObject;
 						forceEscapedObj = null;
-						nearestValue = num;
+						nearestValue = distance;
 					}
 				}
 			}
@@ -824,8 +813,8 @@ public class enemyController : Photon.MonoBehaviour
 
 		Vector2 dir = targetPosition - transform.position;
 		// Vector2.Angle is unsigned, so the sign is taken from whether the target lies below.
-		float lDirRot = targetPosition.y < transform.position.y ? -1f : 1f;
-		int angle = (int)(Vector2.Angle (Vector3.right, dir) * lDirRot);
+		float directionSign = targetPosition.y < transform.position.y ? -1f : 1f;
+		int angle = (int)(Vector2.Angle (Vector3.right, dir) * directionSign);
 		if (angle < 0) {
 			angle = 360 + angle;
 		}
